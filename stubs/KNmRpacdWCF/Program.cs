@@ -10,7 +10,7 @@ using KNmRpacdBD.ServiceReference;
 
 namespace KNmRpacdWCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, ConcurrencyMode = ConcurrencyMode.Single,
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession,
         IncludeExceptionDetailInFaults = true)]
     public class KNmRpacdWCFService : IKNmRpacdWCF
     {
