@@ -38,7 +38,7 @@ namespace KNmRpacdBD.Tests
 
         public void Dispose()
         {
-            try { server.Dispose(); } catch (CommunicationException) { }
+            server.Dispose();
             host.Abort();
         }
     }
