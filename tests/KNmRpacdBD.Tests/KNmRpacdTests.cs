@@ -54,6 +54,9 @@ namespace KNmRpacdBD.Tests
             Assert.Equal("ana", ((object[])dataOut)[0]);
             Assert.Equal(1, Login("ana", ""));
             Assert.Equal("Usuario o clave vacíos", error);
+            host.Abort();
+            Assert.Equal(1, Login("ana", "clave"));
+            Assert.NotEmpty(error);
         }
 
         [Fact]

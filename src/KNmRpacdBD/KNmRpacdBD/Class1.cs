@@ -59,6 +59,8 @@ namespace KNmRpacdBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new ServiceWrapper<KNmRpacdBD.ServiceReference.IKNmRpacdWCF>(valueA, valueB).Channel;
         }
 
@@ -302,13 +304,13 @@ namespace KNmRpacdBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
