@@ -9,7 +9,7 @@ namespace KNmRpacdBD
     [ComVisible(true)]
     public interface IAppServerBridge
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String serverAddress, String serviceName);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
 
         int Generic(object pDataIN, out object pDataOUT);
@@ -39,8 +39,8 @@ namespace KNmRpacdBD
         private Object g_data_in;
         private Object g_data_out;
         private String g_Txterror;
-        private String g_valueA;
-        private String g_valueB;
+        private String g_serverAddress;
+        private String g_serviceName;
 
         public KNmRpacd()
         {
@@ -49,19 +49,19 @@ namespace KNmRpacdBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_serverAddress, g_serviceName);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
         }
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String serverAddress, String serviceName)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_serverAddress = serverAddress;
+            g_serviceName = serviceName;
 
             if (com != null)
                 ((IClientChannel)com).Abort();
-            com = new ServiceWrapper<KNmRpacdBD.ServiceReference.IKNmRpacdWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<KNmRpacdBD.ServiceReference.IKNmRpacdWCF>(serverAddress, serviceName).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
