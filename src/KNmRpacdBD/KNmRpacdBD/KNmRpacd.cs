@@ -88,7 +88,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -97,7 +97,7 @@ namespace KNmRpacdBD
                 else
                     return data_out;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 data_out = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -132,14 +132,14 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object MyData = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
                 Params = "";
                 return MyData;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object MyData = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
@@ -163,7 +163,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_DataRequest(ProviderName, data_in);
@@ -189,7 +189,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetProviderNames();
@@ -215,7 +215,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_GetParams(ProviderName, ref OwnerData);
@@ -241,7 +241,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
@@ -493,7 +493,7 @@ namespace KNmRpacdBD
             {
                 throw new COMException(ex.Message);
             }
-            catch (CommunicationException ex)
+            catch (CommunicationException)
             {
                 InicializaServer();
                 object[] pDataInBH = (object[])pDataIN;
@@ -502,7 +502,7 @@ namespace KNmRpacdBD
                 pDataOUT = pDataOutBH;
                 return i;
             }
-            catch (TimeoutException ex)
+            catch (TimeoutException)
             {
                 InicializaServer();
                 object[] pDataInBH = (object[])pDataIN;
