@@ -51,7 +51,7 @@ namespace KNmRpacdBD
         {
             Set_Appserver(g_serverAddress, g_serviceName);
             if (this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
-                throw new System.Runtime.InteropServices.COMException(g_Txterror);
+                throw new COMException(g_Txterror);
         }
 
         public void Set_Appserver(String serverAddress, String serviceName)
@@ -121,7 +121,7 @@ namespace KNmRpacdBD
             if (Params is DBNull)
                 Params = "";
 
-            object[] arParams = (Params is object[] && !(Params is DBNull)) ? (object[])Params : new object[] { Params };
+            object[] arParams = Params is object[] ? (object[])Params : new object[] { Params };
             try
             {
                 object MyData = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arParams, ref OwnerData);
@@ -290,9 +290,8 @@ namespace KNmRpacdBD
             {
                 this.g_data_in = p_data_in;
 
-                object[] pDataIn = (object[])p_data_in;
                 object[] pDataOut;
-                int iCodeError = com.ProgramLogin(pDataIn, out pDataOut, out p_txtError);
+                int iCodeError = com.ProgramLogin((object[])p_data_in, out pDataOut, out p_txtError);
                 p_data_out = pDataOut;
                 return iCodeError;
             }
@@ -404,10 +403,9 @@ namespace KNmRpacdBD
         {
             try
             {
-                object[] arrProgIn = (object[])pArrPrograma;
                 object[] arrProgOut;
               
-                com.BuscarPathProgramaArreglo(arrProgIn, pStParams, pStTipUsua, pStCodUsua, out arrProgOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out arrProgOut);
                 pDataOUT = arrProgOut;
             }
             catch (FaultException ex)
@@ -432,9 +430,7 @@ namespace KNmRpacdBD
         {
             try
             {
-                object[] pDataInBH = (object[])pDataIN;
-                int result = com.GenerarRMT(pDataInBH);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -458,8 +454,7 @@ namespace KNmRpacdBD
         {
             try
             {
-                object[] pDataInBH = (object[])pDataIN;
-                com.AsignaEmpresa(pDataInBH);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -483,9 +478,8 @@ namespace KNmRpacdBD
         {
             try
             {
-                object[] pDataInBH = (object[])pDataIN;
                 object[] pDataOutBH;
-                int i = com.EjecutarSQL(pDataInBH, out pDataOutBH, out pStError);
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
                 pDataOUT = pDataOutBH;
                 return i;
             }
@@ -496,18 +490,16 @@ namespace KNmRpacdBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pDataInBH = (object[])pDataIN;
                 object[] pDataOutBH;
-                int i = com.EjecutarSQL(pDataInBH, out pDataOutBH, out pStError);
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
                 pDataOUT = pDataOutBH;
                 return i;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataInBH = (object[])pDataIN;
                 object[] pDataOutBH;
-                int i = com.EjecutarSQL(pDataInBH, out pDataOutBH, out pStError);
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
                 pDataOUT = pDataOutBH;
                 return i;
             }
