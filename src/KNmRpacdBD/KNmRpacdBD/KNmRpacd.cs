@@ -478,9 +478,9 @@ namespace KNmRpacdBD
         {
             try
             {
-                object[] pDataOutBH;
-                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
-                pDataOUT = pDataOutBH;
+                object[] pDataOut;
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
+                pDataOUT = pDataOut;
                 return i;
             }
             catch (FaultException ex)
@@ -490,17 +490,17 @@ namespace KNmRpacdBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pDataOutBH;
-                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
-                pDataOUT = pDataOutBH;
+                object[] pDataOut;
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
+                pDataOUT = pDataOut;
                 return i;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object[] pDataOutBH;
-                int i = com.EjecutarSQL((object[])pDataIN, out pDataOutBH, out pStError);
-                pDataOUT = pDataOutBH;
+                object[] pDataOut;
+                int i = com.EjecutarSQL((object[])pDataIN, out pDataOut, out pStError);
+                pDataOUT = pDataOut;
                 return i;
             }
             catch (Exception ex)
