@@ -43,9 +43,9 @@ namespace KNmRpacdBD.Tests
         }
     }
 
-    public class JobTests : ServerTests
+    public class MemberTests : ServerTests
     {
-        public JobTests() : base(18731) { }
+        public MemberTests() : base(18731) { }
 
         [Fact]
         public void ProgramLogin_accepts_a_user_and_refuses_an_empty_password()
@@ -120,9 +120,9 @@ namespace KNmRpacdBD.Tests
         }
     }
 
-    public class PathTests : ServerTests
+    public class FailureTests : ServerTests
     {
-        public PathTests() : base(18732) { }
+        public FailureTests() : base(18732) { }
 
         [Fact]
         public void A_dropped_session_logs_in_again_and_repeats_the_call()
